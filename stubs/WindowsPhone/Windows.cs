@@ -18,7 +18,7 @@ namespace System.Windows
     public class Application
     {
         static readonly XNamespace X = "http://schemas.microsoft.com/winfx/2006/xaml";
-        static readonly string[] Presentation = { "System.Windows.Controls", "System.Windows.Shapes", "System.Windows" };
+        static readonly string[] Presentation = { "System.Windows.Controls", "System.Windows.Shapes" };
 
         public Application() { Current = this; }
 

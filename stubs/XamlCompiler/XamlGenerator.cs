@@ -11,7 +11,7 @@ using Microsoft.CodeAnalysis;
 public class XamlGenerator : IIncrementalGenerator
 {
     static readonly XNamespace X = "http://schemas.microsoft.com/winfx/2006/xaml";
-    static readonly string[] Presentation = { "System.Windows.Controls", "System.Windows.Shapes", "System.Windows" };
+    static readonly string[] Presentation = { "System.Windows.Controls", "System.Windows.Shapes" };
 
     public void Initialize(IncrementalGeneratorInitializationContext context)
     {
