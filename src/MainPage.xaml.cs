@@ -360,11 +360,11 @@ namespace HeartFrame
                     }
                     catch { }
 
-                    int today_top = int.Parse(iSettings["Image1_Margin_Top"] as string);
-                    int today_left = int.Parse(iSettings["Image1_Margin_Left"] as string);
-                    int today_bottom = int.Parse(iSettings["Image1_Margin_Bottom"] as string);
-                    int today_right = int.Parse(iSettings["Image1_Margin_Right"] as string);
-                    image1.Margin = new Thickness(today_left, today_top, today_right, today_bottom);
+                    int marginTop = int.Parse(iSettings["Image1_Margin_Top"] as string);
+                    int marginLeft = int.Parse(iSettings["Image1_Margin_Left"] as string);
+                    int marginBottom = int.Parse(iSettings["Image1_Margin_Bottom"] as string);
+                    int marginRight = int.Parse(iSettings["Image1_Margin_Right"] as string);
+                    image1.Margin = new Thickness(marginLeft, marginTop, marginRight, marginBottom);
 
                     image1.Height = double.Parse(iSettings["Image1.Height"] as string);
                     image1.Width = double.Parse(iSettings["Image1.Width"] as string);
