@@ -12,7 +12,7 @@ using Microsoft.Phone.Shell;
 using StbImageWriteSharp;
 using Xunit;
 
-// The jobs of ../shared/DESIGN.md, each through App, RootFrame and MainPage as the stand-in phone joins them.
+// The app's jobs, each through App, RootFrame and MainPage as the stand-in phone joins them.
 // One class: the phone's input, clock and isolated store are shared.
 public class MainPageTests
 {
